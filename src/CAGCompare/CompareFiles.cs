@@ -54,7 +54,7 @@ namespace ZalsaVel.CAGCompare
             // 
             this.lstFiles.Columns.Add("File", 420);
             this.lstFiles.Columns.Add("Size", 100);
-            this.lstFiles.Columns.Add("Date", 120);
+            this.lstFiles.Columns.Add("Date", 130);
             this.lstFiles.Columns.Add("File version", 120);
             this.lstFiles.Dock = System.Windows.Forms.DockStyle.Fill;
             this.lstFiles.FullRowSelect = true;

@@ -717,7 +717,12 @@ namespace ZalsaVel.CAGCompare
                 rw.AddParagraph("Report date: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), "footer");
                 if (rw.WriteDocument(outputPath) == true)
                 {
-                    System.Diagnostics.Process.Start(outputPath);
+                    // Mono's shell execute does not hand a document to the desktop, so there
+                    // xdg-open is started for it.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                        System.Diagnostics.Process.Start("xdg-open", "\"" + outputPath + "\"");
+                    else
+                        System.Diagnostics.Process.Start(outputPath);
                 }
                 else
                 {
