@@ -14,7 +14,6 @@ namespace ZalsaVel.Windows.Controls
 		private readonly hitColumnHeaderCollection _Columns = new hitColumnHeaderCollection();
 		private int _SortColumn = 0;
 		private SortOrder _SortOrder = SortOrder.Ascending;
-		private bool _Enabled;
 
 		/// <summary>
 		/// Initializes a new instance of the ListViewColumnSorter class.
@@ -37,7 +36,6 @@ namespace ZalsaVel.Windows.Controls
 		/// </summary>
 		public void Enable()
 		{
-			_Enabled = true;
 			_ListView.ListViewItemSorter = this;
 		}
 
@@ -46,7 +44,6 @@ namespace ZalsaVel.Windows.Controls
 		/// </summary>
 		public void Disable()
 		{
-			_Enabled = false;
 			_ListView.ListViewItemSorter = null;
 		}
 
@@ -66,7 +63,8 @@ namespace ZalsaVel.Windows.Controls
 
 		private void ListView_ColumnClick(object sender, ColumnClickEventArgs e)
 		{
-			if (!_Enabled)
+			// A disabled sorter is off the list and leaves the order alone.
+			if (_ListView.ListViewItemSorter != this)
 				return;
 			if (e.Column == _SortColumn)
 			{
