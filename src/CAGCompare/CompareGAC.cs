@@ -775,8 +775,9 @@ namespace ZalsaVel.CAGCompare
                     for (int column = 0; column < lstGAC.Columns.Count; column++)
                     {
                         // Each cell is written as an element named after its column header, so
-                        // machine names and the "Assembly" heading become element names.
-                        xwriter.WriteStartElement(lstGAC.Columns[column].Text);
+                        // machine names and the "Assembly" heading become element names, encoded
+                        // where a name is not a valid XML name (9SRV becomes _x0039_SRV).
+                        xwriter.WriteStartElement(XmlConvert.EncodeLocalName(lstGAC.Columns[column].Text));
                         xwriter.WriteString(row.SubItems[column].Text);
                         xwriter.WriteEndElement();
                     }

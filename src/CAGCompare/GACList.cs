@@ -104,11 +104,11 @@ namespace ZalsaVel.CAGCompare
                         gacEntry.AssemblyPath = files;
 
                         // If a folder holds several .dll or .exe files, the last one found sets
-                        // FileSize and creationDate. EndsWith is case-sensitive, so ".DLL" is not
-                        // matched.
+                        // FileSize and creationDate. The extension is matched in any case, as
+                        // Windows file names are.
                         foreach (string file in files)
                         {
-                            if (file.EndsWith(".dll") || file.EndsWith(".exe")) // For some assemblies CreationTime only holds the date, make sure we catch the right file
+                            if (file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) // For some assemblies CreationTime only holds the date, make sure we catch the right file
                             {
                                 FileInfo fileInfo = new System.IO.FileInfo(file);
                                 gacEntry.FileSize = fileInfo.Length;

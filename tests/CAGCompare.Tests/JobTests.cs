@@ -18,6 +18,8 @@ namespace ZalsaVel.CAGCompare.Tests
         [Fact]
         public void StartRestoresTheSettingsAndClosingSavesThem()
         {
+            // Program.Main has run the first start's settings upgrade before the window opens.
+            Settings.Default.NewVersion = false;
             Settings.Default.PreviousMachines = "cagtesta";
             Settings.Default.PreviousFilter = "Al";
             Settings.Default.AutoHighlightDiff = true;
@@ -191,7 +193,7 @@ namespace ZalsaVel.CAGCompare.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "cagcompare-export.xml");
             File.Delete(file);
-            CompareGAC window = Compare("cagtesta,cagtestb", "Gam", false);
+            CompareGAC window = Compare("cagtesta,cagtestb,9cagtest", "Gam", false);
             WhenDialogShows(dialog =>
             {
                 SaveFileDialog save = CommonDialogOf<SaveFileDialog>(dialog);
@@ -202,11 +204,12 @@ namespace ZalsaVel.CAGCompare.Tests
 
             XElement root = XDocument.Load(file, LoadOptions.PreserveWhitespace).Root;
             Assert.Equal("cagcompare", root.Name.LocalName);
-            Assert.Equal(new[] { "Assembly", "CAGTESTA", "CAGTESTB" }, root.Element("headings").Elements("heading").Select(heading => heading.Value));
+            Assert.Equal(new[] { "Assembly", "CAGTESTA", "CAGTESTB", "9CAGTEST" }, root.Element("headings").Elements("heading").Select(heading => heading.Value));
             XElement row = root.Element("data").Elements("row").Single();
             Assert.Equal("Gamma (2.0.0.0, neutral, " + Token + ", GAC_32)", row.Element("Assembly").Value);
             Assert.Equal("X", row.Element("CAGTESTA").Value);
             Assert.Equal(" ", row.Element("CAGTESTB").Value);
+            Assert.Equal(" ", row.Element("_x0039_CAGTEST").Value);
         }
 
         [Fact]
