@@ -109,12 +109,12 @@ namespace ZalsaVel.Windows.Controls
         {
             // Returns the same instance that was passed in, so a caller can add a header and keep
             // using it in one step.
-            this.List.Add(value as object);
+            this.List.Add(value);
             return value;
         }
 
         /// Add an array of ColumnHeader objects to the collection.
-        public void hitColumnHeader(hitColumnHeader[] values)
+        public void AddRange(hitColumnHeader[] values)
         {
             // Headers are added in array order; a null array throws before anything is added.
             foreach (hitColumnHeader itm in values)
@@ -126,20 +126,20 @@ namespace ZalsaVel.Windows.Controls
         /// Remove a ColumnHeader from the collection.
         public void Remove(hitColumnHeader value)
         {
-            this.List.Remove(value as object);
+            this.List.Remove(value);
         }
 
-        /// Add a ColumnHeaderAt a specified position in the collection.
+        /// Add a ColumnHeader at a specified position in the collection.
         public void Insert(int index, hitColumnHeader value)
         {
             // Index may range from 0 to Count; Count appends at the end.
-            this.List.Insert(index, value as object);
+            this.List.Insert(index, value);
         }
 
         /// Find out if a ColumnHeader is already in the collection.
         public bool Contains(hitColumnHeader value)
         {
-            return this.List.Contains(value as object);
+            return this.List.Contains(value);
         }
 
         /// Get the ColumnHeader object that is stored in a specified index of the collection.
@@ -162,7 +162,7 @@ namespace ZalsaVel.Windows.Controls
         /// Get the index of a specific object within the collection
         public int IndexOf(hitColumnHeader value)
         {
-            return this.List.IndexOf(value as object);
+            return this.List.IndexOf(value);
         }
 
         public object Clone()
