@@ -83,21 +83,21 @@ namespace ZalsaVel.CAGCompare
             // contributes nothing.
             if (Directory.Exists(rootDirectory))
             {
-                string[] asemDirectories = Directory.GetDirectories(rootDirectory, filter);
+                string[] assemblyDirectories = Directory.GetDirectories(rootDirectory, filter);
                 string[] versionDirectories;
                 string[] files;
 
                 GACEntry gacEntry;
-                foreach (string filePath in asemDirectories)
+                foreach (string assemblyDirectory in assemblyDirectories)
                 {
-                    versionDirectories = Directory.GetDirectories(filePath);
+                    versionDirectories = Directory.GetDirectories(assemblyDirectory);
                     foreach (string verDir in versionDirectories)
                     {
                         files = Directory.GetFiles(verDir, "*.*");
                         gacEntry = new GACEntry();
                         gacEntry.GacType = gacEntryType;
                         gacEntry.MachineName = this.MachineName;
-                        gacEntry.AssemblyName = Path.GetFileName(filePath);
+                        gacEntry.AssemblyName = Path.GetFileName(assemblyDirectory);
                         gacEntry.AssemblyVersion = GetVersionFromVersionToken(verDir);
                         gacEntry.Culture = GetCultureFromVersionToken(verDir);
                         gacEntry.PublicKeyToken = GetTokenFromVersionToken(verDir);
@@ -110,7 +110,7 @@ namespace ZalsaVel.CAGCompare
                         {
                             if (file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)) // For some assemblies CreationTime only holds the date, make sure we catch the right file
                             {
-                                FileInfo fileInfo = new System.IO.FileInfo(file);
+                                FileInfo fileInfo = new FileInfo(file);
                                 gacEntry.FileSize = fileInfo.Length;
                                 gacEntry.creationDate = fileInfo.CreationTime;
                             }
@@ -164,8 +164,7 @@ namespace ZalsaVel.CAGCompare
             // The folder name must contain an underscore and start with a valid version, otherwise
             // Substring or the Version constructor throws.
             tokenPart = tokenPart.Substring(0, tokenPart.IndexOf("_"));
-            Version ver = new Version(tokenPart);
-            return ver;
+            return new Version(tokenPart);
         }
 
         /// <summary>
@@ -176,22 +175,22 @@ namespace ZalsaVel.CAGCompare
         public List<GACEntry> GetUnique(List<GACEntry> compareTo)
         {
             #region Returns unique to system
-            bool b = false;
+            bool found = false;
             List<GACEntry> unique = new List<GACEntry>();
             foreach (GACEntry asm1 in assemblies)
             {
-                b = false;
+                found = false;
                 foreach (GACEntry asm2 in compareTo)
                 {
                     // Matching uses GACEntry.Equals; an entry is unique only if no entry in
                     // compareTo equals it.
                     if (asm1.Equals(asm2))
                     {
-                        b = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!b)
+                if (!found)
                     unique.Add(asm1);
             }
             return unique;
@@ -205,13 +204,13 @@ namespace ZalsaVel.CAGCompare
         {
             #region Returns unique version
             bool isInList = false;
-            bool foundButDifferent = false;
+            bool foundSameVersion = false;
 
             List<GACEntry> uniqueVersion = new List<GACEntry>();
             foreach (GACEntry asm1 in assemblies)
             {
                 isInList = false;
-                foundButDifferent = false;
+                foundSameVersion = false;
                 foreach (GACEntry asm2 in compareTo)
                 {
                     // An entry is added when compareTo has the same assembly name but no entry
@@ -224,13 +223,13 @@ namespace ZalsaVel.CAGCompare
                         // Version number has to be the same.
                         if (asm1.AssemblyVersion.Equals(asm2.AssemblyVersion))
                         {                            
-                            foundButDifferent = true;
+                            foundSameVersion = true;
                             break;
                         }
                     }
                 }
                 
-                if (isInList && !foundButDifferent)
+                if (isInList && !foundSameVersion)
                     uniqueVersion.Add(asm1);
 
             }
