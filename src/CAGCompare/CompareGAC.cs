@@ -378,7 +378,7 @@ namespace ZalsaVel.CAGCompare
 
 		private void CompareMatrix_Load(object sender, System.EventArgs e)
 		{
-            Text = "Global Assembly Cache Comparer - " + Application.ProductVersion.ToString();
+            Text = "Global Assembly Cache Comparer - " + Application.ProductVersion;
 			
             // When NewVersion is set, settings are copied from the previous version once, then the
             // flag is cleared and saved so the upgrade does not run again.
@@ -460,8 +460,8 @@ namespace ZalsaVel.CAGCompare
                         if (NetTools.IsValidMachineName(machine.Trim()))
                         {
                             // Names are stored trimmed and upper-cased because the grid columns
-                            // are named from this list, and line 504 matches membership by exact
-                            // column text. Names that fail validation are dropped without any
+                            // are named from this list, and the grid rows below match membership by
+                            // exact column text. Names that fail validation are dropped without any
                             // message.
                             matrix.Machines.Add(machine.Trim().ToUpper()); // create machine list
                         }
@@ -680,11 +680,11 @@ namespace ZalsaVel.CAGCompare
                     dt.Rows.Add(row);
                 }
 
-                // add totals ro datatable
+                // add totals to datatable
                 row[0] = "<hr />";
-                for (int assm = 1; assm < lstGAC.Columns.Count; assm++)
+                for (int column = 1; column < lstGAC.Columns.Count; column++)
                 {
-                    row[assm] = "<hr />";
+                    row[column] = "<hr />";
                 }
                 row[lstGAC.Columns.Count] = "";
                 dt.Rows.Add(row);
@@ -729,9 +729,9 @@ namespace ZalsaVel.CAGCompare
                     MessageBox.Show(rw.LastError, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
-            catch (Exception hex)
+            catch (Exception ex)
             {
-                MessageBox.Show(hex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(ex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
@@ -747,10 +747,10 @@ namespace ZalsaVel.CAGCompare
             }
         }
 
-        private void ExportToXML(string xmlOutputFIle)
+        private void ExportToXML(string xmlOutputFile)
         {
             // The stream is closed explicitly after the writer block.
-            FileStream stream = File.Create(xmlOutputFIle);
+            FileStream stream = File.Create(xmlOutputFile);
             using (XmlTextWriter xwriter = new XmlTextWriter(stream, Encoding.UTF8)) 
             { 
                 xwriter.Formatting = Formatting.Indented;
@@ -797,9 +797,9 @@ namespace ZalsaVel.CAGCompare
         {
             string selectedPath = "";
             string machineRootPath;
-            string outputFileName;
+            string sourceFileName;
             string outputFullFileName;
-            string filter;
+            string relativePath;
             int fileCount = 0;
             StringBuilder sbError = new StringBuilder();
             
@@ -824,17 +824,17 @@ namespace ZalsaVel.CAGCompare
                             // the assembly folder is copied under the local machine folder. For
                             // example, X\assembly\GAC\a.dll under folder D:\out for SRV1 becomes
                             // D:\out\SRV1\GAC\a.dll.
-                            filter = gme.EntryPath.Substring(gme.EntryPath.IndexOf("assembly\\") + 9);
-                            outputFullFileName = Path.Combine(machineRootPath, filter);
+                            relativePath = gme.EntryPath.Substring(gme.EntryPath.IndexOf("assembly\\") + 9);
+                            outputFullFileName = Path.Combine(machineRootPath, relativePath);
                             // This is the source UNC path on the remote machine, rebuilt from the
                             // stored share-relative EntryPath.
-                            outputFileName = "\\\\" + machine + "\\" + gme.EntryPath;
+                            sourceFileName = "\\\\" + machine + "\\" + gme.EntryPath;
 
                             if (!Directory.Exists(Path.GetDirectoryName(outputFullFileName)))
                             {
                                 Directory.CreateDirectory(Path.GetDirectoryName(outputFullFileName));
                             }
-                            File.Copy(outputFileName, outputFullFileName, true);
+                            File.Copy(sourceFileName, outputFullFileName, true);
                             fileCount++;
                         }
                         catch (Exception ex)
@@ -889,9 +889,9 @@ namespace ZalsaVel.CAGCompare
             foreach (ListViewItem lvi in lstGAC.Items)
             {
                 sameinall = true;
-                for (int assm = 1; assm < columns; assm++)
+                for (int column = 1; column < columns; column++)
                 {
-                    if (lvi.SubItems[assm].Text != "X")
+                    if (lvi.SubItems[column].Text != "X")
                     {
                         sameinall = false;
                         break;
@@ -914,9 +914,9 @@ namespace ZalsaVel.CAGCompare
             foreach (ListViewItem lvi in lstGAC.Items)
             {
                 sameinall = true;
-                for (int assm = 1; assm < columns; assm++)
+                for (int column = 1; column < columns; column++)
                 {
-                    if (lvi.SubItems[assm].Text != "X")
+                    if (lvi.SubItems[column].Text != "X")
                     {
                         sameinall = false;
                         break;
