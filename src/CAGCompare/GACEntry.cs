@@ -32,7 +32,7 @@ namespace ZalsaVel.CAGCompare
 
         public long FileSize { get; set; }
 
-        public DateTime creationDate { get; set; }
+        public DateTime CreationDate { get; set; }
 
         /// <summary>
         /// Entries are equal when name, version, culture, token and GAC type are the same; the

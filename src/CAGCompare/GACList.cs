@@ -104,7 +104,7 @@ namespace ZalsaVel.CAGCompare
                         gacEntry.AssemblyPath = files;
 
                         // If a folder holds several .dll or .exe files, the last one found sets
-                        // FileSize and creationDate. The extension is matched in any case, as
+                        // FileSize and CreationDate. The extension is matched in any case, as
                         // Windows file names are.
                         foreach (string file in files)
                         {
@@ -112,7 +112,7 @@ namespace ZalsaVel.CAGCompare
                             {
                                 FileInfo fileInfo = new FileInfo(file);
                                 gacEntry.FileSize = fileInfo.Length;
-                                gacEntry.creationDate = fileInfo.CreationTime;
+                                gacEntry.CreationDate = fileInfo.CreationTime;
                             }
                         }
                         
